@@ -134,12 +134,13 @@ namespace Autodesk.RevitAddIns
         {
             List<RevitProduct> products = new List<RevitProduct>();
             string programFiles = Environment.GetEnvironmentVariable("ProgramFiles");
-            if (string.IsNullOrEmpty(programFiles) || !Directory.Exists(Path.Combine(programFiles, "Autodesk")))
+            string autodesk = string.IsNullOrEmpty(programFiles) ? null : Path.Combine(programFiles, "Autodesk");
+            if (!Directory.Exists(autodesk))
             {
                 return products;
             }
 
-            foreach (string folder in Directory.GetDirectories(Path.Combine(programFiles, "Autodesk"), "Revit ????"))
+            foreach (string folder in Directory.GetDirectories(autodesk, "Revit ????"))
             {
                 int year;
                 if (int.TryParse(Path.GetFileName(folder).Substring(6), out year) && File.Exists(Path.Combine(folder, "Revit.exe")))
