@@ -147,7 +147,7 @@ namespace RevitVersion
             // share it.
             var thisDllPath = typeof(AddInManager).Assembly.Location;
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(thisDllPath);
-            var md5 = System.Security.Cryptography.MD5.Create();
+            using var md5 = System.Security.Cryptography.MD5.Create();
             var guid = new Guid(md5.ComputeHash(bytes));
 
 

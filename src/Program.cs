@@ -16,16 +16,17 @@ namespace RevitVersion
 
             string revitVersion = string.Empty;
 
-            FileStream fsSource = new FileStream(path: path, FileMode.Open, FileAccess.Read);
+            using FileStream fsSource = new FileStream(path: path, FileMode.Open, FileAccess.Read);
             for (int i = 0; i < 20; i++)
             {
                 byte[] bytes = new byte[2000];
                 // Starting at offsets 0 to 19 covers both even and odd byte alignments for UTF-16
                 // decoding, and shifts where each 2000-byte chunk boundary falls.
                 fsSource.Seek(i, SeekOrigin.Begin);
-                while (fsSource.Read(bytes, 0, bytes.Length) != 0)
+                int count;
+                while ((count = fsSource.Read(bytes, 0, bytes.Length)) != 0)
                 {
-                    var something = System.Text.Encoding.Unicode.GetString(bytes);
+                    var something = System.Text.Encoding.Unicode.GetString(bytes, 0, count);
                     Regex regex = new Regex(pattern);
 
                     var match = regex.Match(something);
