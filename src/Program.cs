@@ -26,10 +26,10 @@ namespace RevitVersion
                 int count;
                 while ((count = fsSource.Read(bytes, 0, bytes.Length)) != 0)
                 {
-                    var something = System.Text.Encoding.Unicode.GetString(bytes, 0, count);
+                    var text = System.Text.Encoding.Unicode.GetString(bytes, 0, count);
                     Regex regex = new Regex(pattern);
 
-                    var match = regex.Match(something);
+                    var match = regex.Match(text);
 
                     if (match.Success)
                     {
