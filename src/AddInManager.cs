@@ -66,9 +66,8 @@ namespace RevitVersion
             ClearFile(new List<string>() { userAddInFolder }, addInFileName);
 
             string addInFile = $"{addInFileName}.addin";
-            string addInFolder = userAddInFolder;
 
-            string addInFilePath = Path.Combine(addInFolder, addInFile);
+            string addInFilePath = Path.Combine(userAddInFolder, addInFile);
 
 
            
@@ -99,9 +98,8 @@ namespace RevitVersion
             ClearFile(new List<string>() { userAddInFolder }, addInFileName);
 
             string addInFile = $"{addInFileName}.addin";
-            string addInFolder = userAddInFolder;
 
-            string addInFilePath = Path.Combine(addInFolder, addInFile);
+            string addInFilePath = Path.Combine(userAddInFolder, addInFile);
 
             RevitAddInManifest addinManifest = new RevitAddInManifest();
             addinManifest.AddInApplications.Add(application);
@@ -122,8 +120,7 @@ namespace RevitVersion
         public static string GetAllUsersAddInFolder(Version version) {
             // Strips the "Revit" prefix from the enum name, so Revit2017 gives the subfolder
             // "2017".
-            var result = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Autodesk\\Revit\\AddIns", version.ToString().Replace("Revit", ""));
-            return result;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Autodesk\\Revit\\AddIns", version.ToString().Replace("Revit", ""));
         }
 
 
@@ -131,8 +128,7 @@ namespace RevitVersion
         /// 获取当前用户的AddInFolder文件夹
         /// </summary>
         public static string GetCurrentUserAddInFolder(Version version) {
-            var result = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk\\Revit\\AddIns", version.ToString().Replace("Revit", ""));
-            return result; 
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Autodesk\\Revit\\AddIns", version.ToString().Replace("Revit", ""));
         }
 
         /// <summary>

@@ -34,8 +34,7 @@ namespace RevitVersion
             {
                 // Always reports Revit2017, whatever is installed, so the other enum values never
                 // come from this property.
-                Version version = Version.Revit2017;
-                return version;
+                return Version.Revit2017;
             }
         }
 
